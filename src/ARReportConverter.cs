@@ -18,7 +18,6 @@ namespace DataDynamics.ActiveReports.Converter
 
     using DataDynamics.ActiveReports.Dialogs;
     using DataDynamics.ActiveReports.Package;
-    using DataDynamics.ActiveReports.Diagnostics;
 
     public class ARReportConverter
     {
@@ -61,7 +60,7 @@ namespace DataDynamics.ActiveReports.Converter
         Project project = null;
         #region Member variables
         
-        _DTE dte = null;
+        DTE dte = null;
         IUIService uiService = null;
         ServiceContainer svc = null;
         string version  = "7.1";
@@ -422,7 +421,7 @@ namespace DataDynamics.ActiveReports.Converter
             CodeCompileUnit unit = new CodeCompileUnit();
             // The namespace exists only so the generator can emit a full unit. Only the
             // InitializeComponent part is cut out of the text afterwards.
-            CodeNamespace sampleCode = new CodeNamespace("ARTemp");
+            System.CodeDom.CodeNamespace sampleCode = new System.CodeDom.CodeNamespace("ARTemp");
             unit.Namespaces.Add(sampleCode);
             sampleCode.Types.Add(codeTypeDeclaration);
 
@@ -1431,7 +1430,8 @@ namespace DataDynamics.ActiveReports.Converter
         /// <summary>
         /// Writes the generated resources next to the code file, with the extension replaced. For
         /// example, "C:\r\Rep.cs" becomes "C:\r\Rep.resx". Returns an empty string when the name
-        /// has no '.', or when writing fails, so the caller then adds no resource item.
+        /// has no '.', when there are no resources, or when writing fails, so the caller then adds
+        /// no resource item.
         /// </summary>
         private string GetResourceFile(string codeFileName,MemoryStream mms)
         {
@@ -1455,7 +1455,7 @@ namespace DataDynamics.ActiveReports.Converter
             int length = b.Length;
             if (length == 0)
             {
-                return resourceFile;
+                return string.Empty;
             }
 
             try
