@@ -676,8 +676,10 @@ namespace DataDynamics.ActiveReports.Converter
                     sb = new StringBuilder(code);
 
                     // look for the activereports string following the colon
-                    // this can be either just activereport or the dolly dotted one
-                    int activeReportIndex = code.IndexOf(AR1, index);
+                    // this can be either just activereport or the dolly dotted one; the short name
+                    // also stands inside the dotted one, so it is looked for only when no dotted one
+                    // stands before the brace
+                    int activeReportIndex = code.IndexOf(AR2, index, endIndex - index) != -1 ? -1 : code.IndexOf(AR1, index);
                     if (activeReportIndex == -1)
                     {
                         activeReportIndex = code.IndexOf(AR2, index);
@@ -724,7 +726,8 @@ namespace DataDynamics.ActiveReports.Converter
                     
                     sb = new StringBuilder(code);
                     
-                    int activeReportIndex = code.IndexOf(AR1, index);
+                    // As for C#, the short name is looked for only when no dotted one stands in the span.
+                    int activeReportIndex = code.IndexOf(AR2, index, endIndex - index) != -1 ? -1 : code.IndexOf(AR1, index);
                     if (activeReportIndex == -1)
                     {
                         activeReportIndex = code.IndexOf(AR2, index);

@@ -147,6 +147,18 @@ namespace Tests
             Assert.DoesNotContain("LoadLayout", code);
         }
         [Fact]
+        public void BaseClassBecomesActiveReport3InEachForm()
+        {
+            string[] baseClasses = { "ActiveReport", "DataDynamics.ActiveReports.ActiveReport", "ActiveReport3", "DataDynamics.ActiveReports.ActiveReport3" };
+            string[] expected = { "DataDynamics.ActiveReports.ActiveReport3", "DataDynamics.ActiveReports.ActiveReport3", "ActiveReport3", "DataDynamics.ActiveReports.ActiveReport3" };
+            for (int i = 0; i < baseClasses.Length; i++)
+            {
+                Assert.Contains("public class rptSales : " + expected[i] + "\r\n", Convert(CSharpReport(baseClasses[i]), ARReportConverter.CSHARP_LANG, NewFolder()));
+                Assert.Contains("Inherits " + expected[i] + "\r\n", Convert(VBReport(baseClasses[i], true), ARReportConverter.VB_LANG, NewFolder()));
+            }
+        }
+
+        [Fact]
         public void ReplacesWholeDesignerRegionOfBaseReport()
         {
             string cs = CSharpReport("ActiveReport");
