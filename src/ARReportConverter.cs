@@ -973,7 +973,7 @@ namespace DataDynamics.ActiveReports.Converter
             FileStream fs = new FileStream(codeFileName, System.IO.FileMode.Create, System.IO.FileAccess.Write, System.IO.FileShare.None);
             BinaryWriter bw = new BinaryWriter(fs, Encoding.UTF8);
             
-            bw.Write(code);
+            bw.Write(code.ToCharArray());
             fs.Close();
 
             return codeFileName;
