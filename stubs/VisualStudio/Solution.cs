@@ -88,22 +88,24 @@ namespace VisualStudio
     }
 
     /// <summary>
-    /// The solution (EnvDTE.Solution), whose list is its projects.
+    /// The solution (EnvDTE.Solution): its projects.
     /// </summary>
-    public class Solution : Collection
+    public class Solution : Automation
     {
+        private Collection projects = new Collection(typeof(EnvDTE.Projects));
+
         public Solution() : base(typeof(EnvDTE.Solution))
         {
         }
 
+        public ArrayList List
+        {
+            get { return projects.List; }
+        }
+
         public EnvDTE.Projects Projects
         {
-            get
-            {
-                Collection projects = new Collection(typeof(EnvDTE.Projects));
-                projects.List.AddRange(List);
-                return (EnvDTE.Projects)projects.GetTransparentProxy();
-            }
+            get { return (EnvDTE.Projects)projects.GetTransparentProxy(); }
         }
     }
 
