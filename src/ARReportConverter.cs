@@ -277,10 +277,9 @@ namespace DataDynamics.ActiveReports.Converter
                     bool generateCode = true;
                     
                     // if the rpx file has no associated code file tag on to the end of the list a file with proper
-                    // extensions
+                    // extensions; its empty designer region is then filled from the layout as a base report's is
                     if (codeFileName == null)
                     {
-                        generateCode = false;
                         string defaultNameSpace = string.Empty;
                         try
                         {
@@ -321,7 +320,7 @@ namespace DataDynamics.ActiveReports.Converter
                     string resourceFile = string.Empty;
                     if (generateCode == true)
                     {
-                        bool isBaseReport = IsBaseReport(code, language);
+                        bool isBaseReport = rpxInfo.codeFileName == null || IsBaseReport(code, language);
                         InitializeComponentText = GetInintializedComponentText(rpxInfo.rpxFileName, language, isBaseReport, codeFileName, out resourceFile);
                         code = ReplaceText(code, InitializeComponentText, language, isBaseReport);
                         string className = FindClassName(code, language);

@@ -113,6 +113,7 @@ namespace Tests
             string generated = File.ReadAllText(Path.Combine(folder, "rptNew.cs"));
             Assert.Contains("namespace Sales\r\n", generated);
             Assert.Contains("public class rptNew : DataDynamics.ActiveReports.ActiveReport3", generated);
+            Assert.Contains("this.Detail.Height = 1F;", generated);
             Assert.StartsWith("using", File.ReadAllText(Path.Combine(folder, "rptNew.cs.old")));
         }
 
