@@ -878,8 +878,9 @@ namespace DataDynamics.ActiveReports.Converter
             if (events != string.Empty)
             {
                 // The recovered subscriptions are inserted two characters before the end of the
-                // generated text, so they land inside the method's closing brace.
-                replaceText = replaceText.Insert(replaceText.Length - 2, events);
+                // generated method, so they land inside its closing brace; a base report's text
+                // ends with the region end marker after it.
+                replaceText = replaceText.Insert(replaceText.Length - 2 - (isBaseReport ? ENDREGION.Length : 0), events);
             }
             // When no old block was found, the code is left without the generated body. Only the
             // renames below still apply.

@@ -161,13 +161,13 @@ namespace Tests
         [Fact]
         public void ReplacesWholeDesignerRegionOfBaseReport()
         {
-            string cs = CSharpReport("ActiveReport");
-            cs = cs.Substring(0, cs.IndexOf("            this.ReportHeader")) + cs.Substring(cs.IndexOf("        }\r\n        #endregion"));
+            string cs = CSharpReport("ActiveReport").Replace("this.LoadLayout(this.GetType()", "LoadLayout(GetType()");
+            cs = cs.Substring(0, cs.IndexOf("            this.ReportHeader")) + cs.Substring(cs.IndexOf("            this.FetchData"));
             cs = Convert(cs, ARReportConverter.CSHARP_LANG, NewFolder());
             string vb = Convert(VBReport("ActiveReport", false), ARReportConverter.VB_LANG, NewFolder());
 
             Assert.Matches(@"#region ActiveReports Designer generated code\s+private DataDynamics.ActiveReports.ReportHeader ReportHeader;", cs);
-            Assert.Matches(@"this.Sections.Add\(this.ReportFooter\);\s+}\s+#endregion\s+}\s+}", cs);
+            Assert.Matches(@"this.Sections.Add\(this.ReportFooter\);\s+this.FetchData \+= new DataDynamics.ActiveReports.ActiveReport3.FetchEventHandler\(this.rptSales_FetchData\);\s+}\s+#endregion\s+}\s+}", cs);
             Assert.Matches(@"#Region ""ActiveReports Designer generated code""\s+Private ReportHeader As DataDynamics.ActiveReports.ReportHeader", vb);
             Assert.Matches(@"Me.Sections.Add\(Me.ReportFooter\)\s+End Sub\s+#End Region\s+End Class", vb);
             Assert.DoesNotContain("InitializeReport", cs + vb);
