@@ -1453,8 +1453,8 @@ namespace DataDynamics.ActiveReports.Converter
             resourceFile = codeFileName.Substring(0,index);
             resourceFile += ".resx";
 
-            // GetBuffer returns the stream's whole underlying array, and all of it is written.
-            byte[] b = mms.GetBuffer();
+            // ToArray returns the stream's contents, without the unused capacity of its buffer.
+            byte[] b = mms.ToArray();
             int length = b.Length;
             if (length == 0)
             {
