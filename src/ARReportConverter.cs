@@ -1039,6 +1039,7 @@ namespace DataDynamics.ActiveReports.Converter
                 return;
             }
             string installPath = regKey.GetValue("InstallPath") as string;
+            regKey.Close();
             if (installPath == null)
             {
                 return;
