@@ -1500,11 +1500,11 @@ namespace DataDynamics.ActiveReports.Converter
                     string code = string.Empty;
                     bool generateCode = true;
 
-                    //now make sure that the cs file exists; if not there is no point in continuing
+                    //now make sure that the cs file exists; if not there is no point in continuing with this one
 
                     if (codeFileName == null)
                     {
-                        break;
+                        continue;
                     }
                     else
                     {
