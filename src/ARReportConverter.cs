@@ -321,7 +321,7 @@ namespace DataDynamics.ActiveReports.Converter
                     if (generateCode == true)
                     {
                         bool isBaseReport = rpxInfo.codeFileName == null || IsBaseReport(code, language);
-                        InitializeComponentText = GetInintializedComponentText(rpxInfo.rpxFileName, language, isBaseReport, codeFileName, out resourceFile);
+                        InitializeComponentText = GetInitializedComponentText(rpxInfo.rpxFileName, language, isBaseReport, codeFileName, out resourceFile);
                         code = ReplaceText(code, InitializeComponentText, language, isBaseReport);
                         string className = FindClassName(code, language);
                         if (className != string.Empty)
@@ -372,7 +372,7 @@ namespace DataDynamics.ActiveReports.Converter
         /// codeFileName and returns that path through resxFileName. Returns null for a language
         /// other than C# or VB.
         /// </summary>
-        private string GetInintializedComponentText(string rpxFileName, string language, bool isBaseReport,string codeFileName,out string resxFileName)
+        private string GetInitializedComponentText(string rpxFileName, string language, bool isBaseReport,string codeFileName,out string resxFileName)
         {
             resxFileName = string.Empty;
 
@@ -994,8 +994,8 @@ namespace DataDynamics.ActiveReports.Converter
                 return events;
             }
 
-            int STARTINDEX = eventStartIndex;
-            int ENDINDEX = -1;
+            int index = eventStartIndex;
+            int semicolonIndex = -1;
             
             //now loop thru til we get to the stat brace, then give it a break
             //now we need to find the ";"
@@ -1004,24 +1004,24 @@ namespace DataDynamics.ActiveReports.Converter
                 // Walks backwards to the previous ';'. If a '{' comes first, the subscription is
                 // the first statement in the method, and an exception is thrown instead of a
                 // result.
-                if (oldCode[--STARTINDEX] == ';')
+                if (oldCode[--index] == ';')
                 {
-                    ENDINDEX = STARTINDEX;
+                    semicolonIndex = index;
                     break;
                 }
-                if (oldCode[STARTINDEX] == '{')
+                if (oldCode[index] == '{')
                 {
                     throw new System.Exception(" reached the start of og InitializeReport");
                 }
-            } while (ENDINDEX == -1);
+            } while (semicolonIndex == -1);
 
-            int ednIndex = oldCode.IndexOf(endParan, eventStartIndex);
-            if (ednIndex == -1)
+            int eventEndIndex = oldCode.IndexOf(endParan, eventStartIndex);
+            if (eventEndIndex == -1)
             {
                 return events;
             }
 
-            events = oldCode.Substring(ENDINDEX + 1, ednIndex - ENDINDEX - 1);
+            events = oldCode.Substring(semicolonIndex + 1, eventEndIndex - semicolonIndex - 1);
 
             return events;
         }
@@ -1175,17 +1175,17 @@ namespace DataDynamics.ActiveReports.Converter
                     case CSHARP_LANG:
                     {
                         int firstThisStatement = code.IndexOf(THISDOT, index, endIndex - index + 1);
-                        int secondTHisStatement = -1;
+                        int secondThisStatement = -1;
                         if (firstThisStatement != -1)
-                            secondTHisStatement = code.IndexOf(THISDOT, firstThisStatement + 1, endIndex - firstThisStatement + 1);
-                        if (firstThisStatement != -1 && secondTHisStatement != -1)
+                            secondThisStatement = code.IndexOf(THISDOT, firstThisStatement + 1, endIndex - firstThisStatement + 1);
+                        if (firstThisStatement != -1 && secondThisStatement != -1)
                         {
                             // At this point the second match is reused to hold the third. A third
                             // "this." therefore makes the result false.
-                            secondTHisStatement = code.IndexOf(THISDOT, secondTHisStatement + 1, endIndex - secondTHisStatement + 1);
+                            secondThisStatement = code.IndexOf(THISDOT, secondThisStatement + 1, endIndex - secondThisStatement + 1);
                         }
 
-                        if (secondTHisStatement != -1)
+                        if (secondThisStatement != -1)
                             return false;
                         return true;
                     }
@@ -1285,7 +1285,7 @@ namespace DataDynamics.ActiveReports.Converter
             {
                 return code;
             }
-            string oringalText = string.Empty;
+            string originalText = string.Empty;
             switch (language)
             {
                 case CSHARP_LANG:
@@ -1295,12 +1295,12 @@ namespace DataDynamics.ActiveReports.Converter
                         // For example, with class Foo, the whole statement becomes "new
                         // System.ComponentModel.ComponentResourceManager(typeof(Foo));".
                         replaceText = RESOURCE_CS_2005 + className + "));";
-                        oringalText = code.Substring(index, endindex - index + 1);
+                        originalText = code.Substring(index, endindex - index + 1);
                     }
                     else
                     {
                         replaceText = RESOURCE_CS + className + "));";
-                        oringalText = code.Substring(index, endindex - index + 1);
+                        originalText = code.Substring(index, endindex - index + 1);
                     }
                     break;
                 }
@@ -1309,19 +1309,19 @@ namespace DataDynamics.ActiveReports.Converter
                     if (version == "8.0")
                     {
                         replaceText = RESOURCE_VB_2005 + className + ")";
-                        oringalText = code.Substring(index, endindex - index + 1);
+                        originalText = code.Substring(index, endindex - index + 1);
                     }
                     else
                     {
                         replaceText = RESOURCE_VB + className + ")";
-                        oringalText = code.Substring(index, endindex - index + 1);
+                        originalText = code.Substring(index, endindex - index + 1);
                     }
                     break;
                 }
             }
-            if ((oringalText != string.Empty) && (oringalText != null))
+            if ((originalText != string.Empty) && (originalText != null))
             {
-                code = code.Replace(oringalText, replaceText);
+                code = code.Replace(originalText, replaceText);
             }
 
             return code;
@@ -1533,7 +1533,7 @@ namespace DataDynamics.ActiveReports.Converter
                     if (generateCode == true)
                     {
                         bool isBaseReport = IsBaseReport(code, language2);
-                        InitializeComponentText = GetInintializedComponentText(rpxInfo.rpxFileName, language2, isBaseReport, codeFileName, out resourceFile);
+                        InitializeComponentText = GetInitializedComponentText(rpxInfo.rpxFileName, language2, isBaseReport, codeFileName, out resourceFile);
                         code = ReplaceText(code, InitializeComponentText, language2, isBaseReport);
                         string className = FindClassName(code, language2);
                         if (className != string.Empty)
