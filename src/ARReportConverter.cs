@@ -31,8 +31,8 @@ namespace DataDynamics.ActiveReports.Converter
         private const string INITIALIZECOMPONENT_CSHARP = "private void InitializeComponent()";
         private const string INITIALIZECOMPONENT_VB = "Private Sub InitializeComponent()";
         private const string ENDCOMPONENT_VB = "End Sub";
-        private const char startParan = '{';
-        private const char endParan = '}';
+        private const char startBrace = '{';
+        private const char endBrace = '}';
         private const string INITIALIZEREPORT_CSHARP1 = "private void InitializeReport()";
         private const string INITIALIZEREPORT_CSHARP2 = "public void InitializeReport()";
         private const string INITIALIZEREPORT_VB1 = "Private Sub InitializeReport()";
@@ -499,7 +499,7 @@ namespace DataDynamics.ActiveReports.Converter
                     index = text.IndexOf(INITIALIZECOMPONENT_CSHARP);
                     if (index != -1)
                     {
-                        index = text.IndexOf(startParan, index);
+                        index = text.IndexOf(startBrace, index);
                     }
                     
                     //hack to fin the delimiter
@@ -556,7 +556,7 @@ namespace DataDynamics.ActiveReports.Converter
                     index = text.IndexOf(INITIALIZECOMPONENT_CSHARP);
                     if (index != -1)
                     {
-                        index = text.IndexOf(startParan, index);
+                        index = text.IndexOf(startBrace, index);
                     }
                     
                     if (index == -1)
@@ -607,12 +607,12 @@ namespace DataDynamics.ActiveReports.Converter
                     
                     if (constructorIndex != -1)
                     {
-                        constructorIndex = text.IndexOf(startParan, constructorIndex);
+                        constructorIndex = text.IndexOf(startBrace, constructorIndex);
                     }
 
                     if (constructorIndex != -1)
                     {
-                        endindex = text.IndexOf(startParan, constructorIndex + 1);
+                        endindex = text.IndexOf(startBrace, constructorIndex + 1);
                     }
                     argsToConstructor = text.Substring(constructorIndex + 1, endindex - constructorIndex + 1);
                     break;
@@ -669,7 +669,7 @@ namespace DataDynamics.ActiveReports.Converter
                     // find the opening brace of the constructor block
                     if (index != -1)
                     {
-                        endIndex = code.IndexOf(startParan, index);
+                        endIndex = code.IndexOf(startBrace, index);
                     }
 
                     sb = new StringBuilder(code);
@@ -777,7 +777,7 @@ namespace DataDynamics.ActiveReports.Converter
                         }
                         if (initializeComponentStartIndex != -1)
                         {
-                            initializeComponentStartIndex = code.IndexOf(startParan, initializeComponentStartIndex);
+                            initializeComponentStartIndex = code.IndexOf(startBrace, initializeComponentStartIndex);
                         }
                         // If this is the case, then user did -not- have initializereport on the code file
                         // so just return
@@ -785,7 +785,7 @@ namespace DataDynamics.ActiveReports.Converter
                             break;
                         // The first closing brace after the opening one is taken as the end of
                         // InitializeReport, so this only covers a method with no nested braces.
-                        initializeComponentEndIndex = code.IndexOf(endParan, initializeComponentStartIndex);
+                        initializeComponentEndIndex = code.IndexOf(endBrace, initializeComponentStartIndex);
                     }
                     else
                     {
@@ -925,7 +925,7 @@ namespace DataDynamics.ActiveReports.Converter
             
             for (int i = endOfFullCode; i > 0; --i)
             {
-                if (code[i] == endParan)
+                if (code[i] == endBrace)
                     ++numBraces;
                 if (numBraces == 3)
                 {
@@ -1015,7 +1015,7 @@ namespace DataDynamics.ActiveReports.Converter
                 }
             } while (semicolonIndex == -1);
 
-            int eventEndIndex = oldCode.IndexOf(endParan, eventStartIndex);
+            int eventEndIndex = oldCode.IndexOf(endBrace, eventStartIndex);
             if (eventEndIndex == -1)
             {
                 return events;
@@ -1142,11 +1142,11 @@ namespace DataDynamics.ActiveReports.Converter
                         }
                         if (index != -1)
                         {
-                            index = code.IndexOf(startParan, index);
+                            index = code.IndexOf(startBrace, index);
                         }
                         if (index == -1)
                             break;
-                        endIndex = code.IndexOf(endParan, index);
+                        endIndex = code.IndexOf(endBrace, index);
                         break;
 
                     case VB_LANG:
