@@ -893,14 +893,12 @@ namespace DataDynamics.ActiveReports.Converter
             // now target the generated InitializeComponent.
             code = code.Replace("InitializeReport", "InitializeComponent");
 
-            int fetchindex1 = code.IndexOf(FETCHDATA_1);
-            if(fetchindex1 != -1)
+            if(code.IndexOf(FETCHDATA_1) != -1)
             {
                 code = code.Replace(FETCHDATA_1,FETCHDATA_1_REP);
             }
 
-            int fetchindex2 = code.IndexOf(FETCHDATA_2);
-            if(fetchindex2 != -1)
+            if(code.IndexOf(FETCHDATA_2) != -1)
             {
                 code = code.Replace(FETCHDATA_2,FETCHDATA_2_REP);
             }
@@ -919,11 +917,7 @@ namespace DataDynamics.ActiveReports.Converter
         {
             int endindex = 0;
             int numBraces = 0;
-            int codelength = code.Length;
-            int endOfFullCode = 0;
-            endOfFullCode = codelength - 1;
-            
-            for (int i = endOfFullCode; i > 0; --i)
+            for (int i = code.Length - 1; i > 0; --i)
             {
                 if (code[i] == endBrace)
                     ++numBraces;
@@ -955,13 +949,13 @@ namespace DataDynamics.ActiveReports.Converter
             switch (lang)
             {
                 case CSHARP_LANG:
-                    stream = base.GetType().Module.Assembly.GetManifestResourceStream("DataDynamics.ActiveReports.Package.Resources.ActiveReport.cs");
+                    stream = GetType().Module.Assembly.GetManifestResourceStream("DataDynamics.ActiveReports.Package.Resources.ActiveReport.cs");
                     sr = new StreamReader(stream, Encoding.UTF8);
                     code = sr.ReadToEnd();
                     codeFileName = string.Format("{0}\\{1}.cs", rpxFolder, className);
                     break;
                 case VB_LANG:
-                    stream = base.GetType().Module.Assembly.GetManifestResourceStream("DataDynamics.ActiveReports.Package.Resources.ActiveReport.vb");
+                    stream = GetType().Module.Assembly.GetManifestResourceStream("DataDynamics.ActiveReports.Package.Resources.ActiveReport.vb");
                     sr = new StreamReader(stream, Encoding.UTF8);
                     code = sr.ReadToEnd();
                     codeFileName = string.Format("{0}\\{1}.vb", rpxFolder, className);
@@ -1061,7 +1055,6 @@ namespace DataDynamics.ActiveReports.Converter
             System.Collections.ArrayList references = new System.Collections.ArrayList();
             System.Collections.ArrayList dllList = new System.Collections.ArrayList();
 
-            int refCount = projReferences.Count;
             foreach (object r in projReferences)
             {
                 VSLangProj.Reference reference = r as Reference;
@@ -1095,20 +1088,20 @@ namespace DataDynamics.ActiveReports.Converter
                 }
             }
             
-            int refCount1 = references.Count;
+            int refCount = references.Count;
             VSLangProj.Reference reference1;
             
             // The old references are removed only when every listed report was converted. OnBtnOk
             // always sets both counts equal, so removal always happens on that path.
             if (rpxSelectedCount == rpxCount)
             {
-                for (int i = 0; i < refCount1; i++)
+                for (int i = 0; i < refCount; i++)
                 {
                     reference1 = references[i] as Reference;
                     reference1.Remove();
                 }
             }
-            for (int i = 0; i < refCount1; i++)
+            for (int i = 0; i < refCount; i++)
             {
                 dllName = dllList[i] as string;
                 // New references are added for the same set that was matched, so a project without
@@ -1243,10 +1236,7 @@ namespace DataDynamics.ActiveReports.Converter
                     // For C#, the statement ends at the first ';' after the constructor call. The
                     // replacement text supplies its own "));".
                     endindex = code.IndexOf(";", index);
-                    if (endindex != -1)
-                    {
-                    }
-                    else
+                    if (endindex == -1)
                         return code;
                     break;
                 }
@@ -1456,8 +1446,7 @@ namespace DataDynamics.ActiveReports.Converter
 
             // ToArray returns the stream's contents, without the unused capacity of its buffer.
             byte[] b = mms.ToArray();
-            int length = b.Length;
-            if (length == 0)
+            if (b.Length == 0)
             {
                 return string.Empty;
             }
@@ -1495,7 +1484,6 @@ namespace DataDynamics.ActiveReports.Converter
                 {
                     // compute some stuff regarding the rpx and its associated code files
                     string rpxFolder = Path.GetDirectoryName(rpxInfo.rpxFileName);
-                    string language2 = language;
                     codeFileName = rpxInfo.codeFileName;
                     string code = string.Empty;
                     bool generateCode = true;
@@ -1532,13 +1520,13 @@ namespace DataDynamics.ActiveReports.Converter
                     string resourceFile = string.Empty;
                     if (generateCode == true)
                     {
-                        bool isBaseReport = IsBaseReport(code, language2);
-                        InitializeComponentText = GetInitializedComponentText(rpxInfo.rpxFileName, language2, isBaseReport, codeFileName, out resourceFile);
-                        code = ReplaceText(code, InitializeComponentText, language2, isBaseReport);
-                        string className = FindClassName(code, language2);
+                        bool isBaseReport = IsBaseReport(code, language);
+                        InitializeComponentText = GetInitializedComponentText(rpxInfo.rpxFileName, language, isBaseReport, codeFileName, out resourceFile);
+                        code = ReplaceText(code, InitializeComponentText, language, isBaseReport);
+                        string className = FindClassName(code, language);
                         if (className != string.Empty)
                         {
-                            code = ReplaceClassName(code, className, language2);
+                            code = ReplaceClassName(code, className, language);
                         }
                     }
 
